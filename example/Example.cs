@@ -101,7 +101,7 @@ public static class Example {
             + " | message " + eventManager.messageText.text + " | " + Find<Text>("SampleName").text);
     }
 
-    static T Find<T>(string name) where T : Component {
+    public static T Find<T>(string name) where T : Component {
         return GameObject.Find(name).GetComponent<T>();
     }
 

@@ -31,10 +31,6 @@ public class GameTests : IDisposable {
         return GameObject.Find(name) != null;
     }
 
-    static T Find<T>(string name) where T : Component {
-        return GameObject.Find(name).GetComponent<T>();
-    }
-
     int Count(string text){
         return output.ToString().Split(text).Length - 1;
     }
@@ -51,7 +47,7 @@ public class GameTests : IDisposable {
     }
 
     static EventManager EventsInArea1(params Entity_EventList.Param[] events){
-        EventManager eventManager = Find<EventManager>("EventManager");
+        EventManager eventManager = Example.Find<EventManager>("EventManager");
         eventManager.entityEventList.sheets[0].list = events.ToList();
         return eventManager;
     }
@@ -61,10 +57,10 @@ public class GameTests : IDisposable {
         Example.Build();
         Assert.True(Shows("Title"));
         Assert.DoesNotContain(new[] { "Menu", "Message", "Result", "Header" }, Shows);
-        Assert.Equal("title", Find<SpriteRenderer>("EventManager").sprite.name);
-        Assert.Equal("banner2", Find<Image>("GraBannerButton").sprite.name);
-        Assert.Equal("bgm1", Find<AudioSource>("SoundManager").clip.name);
-        Assert.True(Find<AudioSource>("SoundManager").loop);
+        Assert.Equal("title", Example.Find<SpriteRenderer>("EventManager").sprite.name);
+        Assert.Equal("banner2", Example.Find<Image>("GraBannerButton").sprite.name);
+        Assert.Equal("bgm1", Example.Find<AudioSource>("SoundManager").clip.name);
+        Assert.True(Example.Find<AudioSource>("SoundManager").loop);
         Assert.Equal(1, Count("NendAdInterstitial loads"));
     }
 
@@ -75,7 +71,7 @@ public class GameTests : IDisposable {
         Example.Press("GameStartButton");
         Assert.Equal(1, Count("plays se1"));
         Assert.True(Shows("Menu") && Shows("Header") && !Shows("Title"));
-        Assert.Equal("menu", Find<SpriteRenderer>("EventManager").sprite.name);
+        Assert.Equal("menu", Example.Find<SpriteRenderer>("EventManager").sprite.name);
         Assert.Equal(new[] { true, true, false, false, false }, Enumerable.Range(1, 5).Select(i => Shows("AreaButton" + i)));
     }
 
@@ -83,10 +79,10 @@ public class GameTests : IDisposable {
     public void NameInputKeepsTheOldNameWhenEmptyAndSavesATypedOne(){
         Example.Build();
         Example.Press("NameInput");
-        Assert.Equal("「玩家」被称作   ", Find<Text>("SampleName").text);
+        Assert.Equal("「玩家」被称作   ", Example.Find<Text>("SampleName").text);
         Example.Press("InputField=小明");
         Example.Press("NameInput");
-        Assert.Equal("「小明」被称作   ", Find<Text>("SampleName").text);
+        Assert.Equal("「小明」被称作   ", Example.Find<Text>("SampleName").text);
         Assert.Equal(Convert.ToBase64String(Encoding.Unicode.GetBytes("小明")), PlayerPrefs.GetString("playername", null));
         Assert.Equal("小明", Example.Build().playerName);
     }
@@ -96,9 +92,9 @@ public class GameTests : IDisposable {
         Saved(14, 2);
         Example.Build();
         Example.Press("GameStartButton");
-        Assert.Equal("2", Find<Text>("LevelNumText").text);
-        Assert.Equal("14/18", Find<Text>("PointNumText").text);
-        Assert.Equal(0.5f, Find<Image>("HeartGauge").fillAmount);
+        Assert.Equal("2", Example.Find<Text>("LevelNumText").text);
+        Assert.Equal("14/18", Example.Find<Text>("PointNumText").text);
+        Assert.Equal(0.5f, Example.Find<Image>("HeartGauge").fillAmount);
     }
 
     [Fact]
@@ -136,14 +132,14 @@ public class GameTests : IDisposable {
         Assert.Contains("OpenURL https://twitter.com/intent/tweet?&text=+%E6%88%91%E7%9A%84%E7%AC%AC1+", output.ToString());
         Assert.Equal(1, Count("OpenURL https://store.example/apps/details?id=com.example.om"));
         Assert.Contains("com.example.sg\n", output.ToString());
-        Assert.Equal("banner0", Find<Image>("GraBannerButton").sprite.name);
+        Assert.Equal("banner0", Example.Find<Image>("GraBannerButton").sprite.name);
         Assert.EndsWith("OpenURL https://store.example/apps/details?id=com.example.at\n", output.ToString());
     }
 
     [Fact]
     public void UICameraLetterboxesOrPillarboxesToTheRatioAndRemovesItself(){
         Example.Build();
-        Camera camera = Find<Camera>("Camera");
+        Camera camera = Example.Find<Camera>("Camera");
         Assert.Null(camera.GetComponent<UICamera>());
         Assert.Equal((0f, 1f), (camera.rect.x, camera.rect.width));
         Assert.Equal(1.775f * 1080 / 1920, camera.rect.height, 4);
@@ -153,7 +149,7 @@ public class GameTests : IDisposable {
         } finally {
             Screen.height = 1920;
         }
-        camera = Find<Camera>("Camera");
+        camera = Example.Find<Camera>("Camera");
         Assert.Equal((0f, 1f), (camera.rect.y, camera.rect.height));
         Assert.Equal(1600f / 1080 / 1.775f, camera.rect.width, 4);
     }
@@ -166,7 +162,7 @@ public class GameTests : IDisposable {
         Example.Press("AreaStart_1");
         Assert.True(Shows("Message"));
         Assert.DoesNotContain(new[] { "Title", "Menu", "Result", "Header" }, Shows);
-        EventManager eventManager = Find<EventManager>("EventManager");
+        EventManager eventManager = Example.Find<EventManager>("EventManager");
         Entity_EventList.Param drawn = eventManager.entityEventList.sheets[0].list.Single(e => e.eventID == manager.eventNum);
         Assert.InRange(3, drawn.LvMin, drawn.LvMax);
         Assert.Equal((drawn.info, drawn.lovePoint), (eventManager.messageText.text, eventManager.addlovePoint));
@@ -182,8 +178,8 @@ public class GameTests : IDisposable {
         Assert.True(Shows("Result") && Shows("Header"));
         Assert.DoesNotContain(new[] { "Title", "Menu", "Message", "ReviewButton", "ReviewBonusButton" }, Shows);
         Assert.Equal((1, 1), (Count("plays se3"), Count("plays se2")));
-        Assert.Equal("5/10", Find<Text>("PointNumText").text);
-        Assert.InRange(Find<Image>("HeartGauge").fillAmount, 0.5f, 0.56f);
+        Assert.Equal("5/10", Example.Find<Text>("PointNumText").text);
+        Assert.InRange(Example.Find<Image>("HeartGauge").fillAmount, 0.5f, 0.56f);
         Assert.Equal(5, PlayerPrefs.GetInt("lovepoint", 0));
         Assert.DoesNotContain(PlayerLoop.objects, o => o.name.EndsWith("(Clone)"));
     }
@@ -212,7 +208,7 @@ public class GameTests : IDisposable {
         Assert.Contains(PlayerLoop.objects, o => o.name == "HeartEf(Clone)");
         PlayerLoop.Run(5f);
         Assert.Equal(2, Count("UP!!!!!!!"));
-        Assert.InRange(Find<Image>("HeartGauge").fillAmount, 0.1f, 0.21f);
+        Assert.InRange(Example.Find<Image>("HeartGauge").fillAmount, 0.1f, 0.21f);
         Assert.Equal((3, 20), (PlayerPrefs.GetInt("playerlevel", 0), PlayerPrefs.GetInt("lovepoint", 0)));
         Example.Press("sceneChange", "1");
         Assert.True(Shows("AreaButton2") && !Shows("AreaButton3"));
